@@ -380,11 +380,9 @@ namespace ZenviNo
                     }
                     else
                     {
-                        // The list is emptied before it is replaced. Because the cast below
-                        // assigns the linked list object itself, this clear runs on the list that
-                        // was linked on the previous call.
-                        if (L_result0.Count > 0)
-                            L_result0.Clear();
+                        // A fresh list, not a clear: the cast below assigns the linked list object
+                        // itself, so clearing would empty the earlier step's own output.
+                        L_result0 = new List<XYU>();
                         try
                         {
                             // The linked output can be either a list of poses or a single pose. A

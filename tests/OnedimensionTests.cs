@@ -83,4 +83,94 @@ public class OnedimensionTests
         Assert.Contains("无图像输入", Host.Said(() => ran = step.ExeModule()));
         Assert.False(ran);
     }
+
+    [Fact]
+    public void TheLineFollowsALinkedPoseList()
+    {
+        var job = Host.Job();
+        var step = Host.Step();
+        Host.Line(step, 240, 100, 240, 300);
+        var poses = new List<XYU> { Host.Pose(0, 150, 0) };
+        job.Outputs["定位1.位置"] = poses;
+        step.Linkstring4 = "定位1.位置";
+
+        Host.Found(Host.Run(job, step), 240, 399.5);
+        Host.Found(Host.Run(job, step), 240, 399.5);
+        Assert.Equal(150, poses.Single().Point.Y);
+
+        // The current pose becomes the template: the line stays where it is now.
+        step.DataUp();
+        poses[0] = Host.Pose(-100, 150, 0);
+        Host.Found(Host.Run(job, step), 140, 199.5);
+    }
+
+    [Fact]
+    public void TheLineFollowsASingleLinkedPoseAndAMissingLinkIsDropped()
+    {
+        var job = Host.Job();
+        var step = Host.Step();
+        Host.Line(step, 240, 100, 240, 300);
+        job.Outputs["定位1.位置"] = Host.Pose(0, 150, 0);
+        step.Linkstring4 = "定位1.位置";
+
+        Host.Found(Host.Run(job, step), 240, 399.5);
+        Host.Found(Host.Run(job, step), 240, 399.5);
+
+        job.Outputs.Remove("定位1.位置");
+        Assert.Contains("链接模块不存在", Host.Said(() => step.ExeModule()));
+        Assert.Null(step.Linkstring4);
+    }
+
+    [Fact]
+    public void TheRotatedCaliperMeasuresAtTheToolsPose()
+    {
+        var job = Host.Job();
+        var step = Host.Step();
+        Host.Line(step, 240, 100, 240, 500);
+        step.bPhi = true;
+        step.toolPhi = Math.PI / 2;
+        step.toolA = 0.3;
+        step.angeleChange = 0.1;
+
+        // The rectangle stands upright at the image centre.
+        Host.Found(Host.Run(job, step), 99.5, 320, 379.5, 320);
+
+        Assert.Equal(0.3, step.toolA, 6);
+        var name = step.ModuleParam.ModuleName;
+        Assert.Equal(new[] { 240, 320, Math.PI / 2, 200, 40 }, ((HRegion)job.Outputs[name + ".卡尺"]).Geometry.Single());
+        var arrow = ((HXLD)job.Outputs[name + ".搜索方向"]).Geometry.Single();
+        Assert.Equal(new[] { 240.0, 320, 140, 320 }, arrow.Take(4).Select(v => Math.Round(v, 6)));
+    }
+
+    [Fact]
+    public void ArrowContours()
+    {
+        Host.Job();
+        var step = Host.Step();
+
+        step.gen_arrow_contour_xld(out HObject arrow, 0, 0, 0, 100, 50, 125);
+        Assert.Equal(new double[] { 0, 0, 0, 100, 62.5, 50, 0, 100, -62.5, 50, 0, 100 }, arrow.Geometry.Single());
+
+        step.gen_arrow_contour_xld(out HObject point, 5, 7, 5, 7, 50, 125);
+        Assert.Equal(new double[] { 5, 7 }, point.Geometry.Single());
+    }
+
+    [Fact]
+    public void ASavedStepMeasuresTheSameEdges()
+    {
+        var job = Host.Job();
+        var step = Host.Step();
+        Host.Line(step, 240, 100, 240, 500);
+        step.polarity = "negative";
+        var before = Host.Run(job, step).Select(r => r.Q_COL).ToList();
+
+        var formatter = new BinaryFormatter();
+        var saved = new MemoryStream();
+        formatter.Serialize(saved, step);
+        saved.Position = 0;
+        var restored = (Onedimension)formatter.Deserialize(saved);
+
+        Assert.Equal(before, Host.Run(job, restored).Select(r => r.Q_COL));
+        Assert.Single(before);
+    }
 }
