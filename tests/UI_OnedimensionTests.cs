@@ -55,13 +55,16 @@ public sealed class UI_OnedimensionTests : IDisposable
     [Fact]
     public void EditingThePointsMovesTheLine()
     {
+        job.Outputs["定位1.行"] = 50.0;
         form.Show();
-        form.linkControls2.Text = "50";
+        // The name of an earlier step's output links the start row to it.
+        form.linkControls2.Text = "定位1.行";
         form.linkControls3.Text = "300";
         form.linkControls4.Text = "450";
         form.linkControls5.Text = "300";
 
         Host.Found(Host.Run(job, step), 99.5, 300, 379.5, 300);
+        Assert.Equal("定位1.行", step.Linkstring0);
     }
 
     [Fact]
