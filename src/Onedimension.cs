@@ -370,12 +370,13 @@ namespace ZenviNo
                     DataType link4 = UI_Onedimension.Instance.linkControls6.DataType;
 
                     sender1 = unitCell.GeOutPutParamByName(Linkstring4, link4);
-                    // A null means the linked step no longer provides the output. The link is then
-                    // dropped, so later runs fall back to the raw drawn line.
+                    // A null means the linked step no longer provides the output. The link and its
+                    // poses are then dropped, so later runs fall back to the raw drawn line.
                     if (sender1 == null)
                     {
                         UI_Out.M_instance.Output("链接模块不存在", Color.Red);
                         Linkstring4 = null;
+                        L_result0 = new List<XYU>();
                         UI_Onedimension.Instance.linkControls6.Text = "";
                     }
                     else
