@@ -568,13 +568,11 @@ namespace ZenviNo
                 UI_Onedimension.Instance.hWindow_Final1.HobjectToHimage(this.Image);
                 int row = e.RowIndex;
                 string name = UI_Onedimension.Instance.dgv_matchResult.Rows[row].Cells[0].Value.ToString();
-                double column = Convert.ToDouble(UI_Onedimension.Instance.dgv_matchResult.Rows[row].Cells[1].Value);
-                double ror = Convert.ToDouble(UI_Onedimension.Instance.dgv_matchResult.Rows[row].Cells[2].Value);
+                double edgeRow = Convert.ToDouble(UI_Onedimension.Instance.dgv_matchResult.Rows[row].Cells[1].Value);
+                double edgeCol = Convert.ToDouble(UI_Onedimension.Instance.dgv_matchResult.Rows[row].Cells[2].Value);
 
 
-                // Cell 1 holds the row and cell 2 the column; they are passed to HALCON in that
-                // order despite the variable names.
-                HOperatorSet.GenCrossContourXld(out HObject cross, column, ror, 20, 0);
+                HOperatorSet.GenCrossContourXld(out HObject cross, edgeRow, edgeCol, 20, 0);
 
                 UI_Onedimension.Instance.hWindow_Final1.DispObj(cross, "red");
             }
