@@ -185,8 +185,8 @@ namespace ZenviNo
                 // L_regions[0] must exist here, and it must still hold the untransformed line.
                 hom2d.VectorAngleToRigid(templatePose[0].Point.X, templatePose[0].Point.Y, templatePose[0].U, point1.Point.X, point1.Point.Y, point1.U);
 
-                hom2d.AffineTransPixel(L_regions[0].getModelData()[(HTuple)0], L_regions[0].getModelData()[(HTuple)1], out HTuple point2d1X, out HTuple point2d1Y);
-                hom2d.AffineTransPixel(L_regions[0].getModelData()[(HTuple)2], L_regions[0].getModelData()[(HTuple)3], out HTuple point2d2X, out HTuple point2d2Y);
+                hom2d.AffineTransPixel(L_regions[0].getModelData()[0], L_regions[0].getModelData()[1], out HTuple point2d1X, out HTuple point2d1Y);
+                hom2d.AffineTransPixel(L_regions[0].getModelData()[2], L_regions[0].getModelData()[3], out HTuple point2d2X, out HTuple point2d2Y);
                 newExpectLineStartRow.Add(point2d1X);
                 newExpectLineStartCol.Add(point2d1Y);
                 newExpectLineEndRow.Add(point2d2X);
@@ -198,10 +198,10 @@ namespace ZenviNo
                 newExpectLineStartCol.Clear();
                 newExpectLineEndRow.Clear();
                 newExpectLineEndCol.Clear();
-                newExpectLineStartRow.Add(L_regions[0].getModelData()[(HTuple)0]);
-                newExpectLineStartCol.Add(L_regions[0].getModelData()[(HTuple)1]);
-                newExpectLineEndRow.Add(L_regions[0].getModelData()[(HTuple)2]);
-                newExpectLineEndCol.Add(L_regions[0].getModelData()[(HTuple)3]);
+                newExpectLineStartRow.Add(L_regions[0].getModelData()[0]);
+                newExpectLineStartCol.Add(L_regions[0].getModelData()[1]);
+                newExpectLineEndRow.Add(L_regions[0].getModelData()[2]);
+                newExpectLineEndCol.Add(L_regions[0].getModelData()[3]);
             }
 
             if (this.Image != null)
@@ -224,7 +224,7 @@ namespace ZenviNo
                 }
                 // The ROI has just been rebuilt from the already transformed line, so trans is
                 // false to avoid applying the transform a second time.
-                this.ShowContour(showROI: false, trans: false); ;
+                this.ShowContour(showROI: false, trans: false);
                 if (L_result0.Count != 0)
                 {
                     templatePose.Clear();
@@ -439,8 +439,6 @@ namespace ZenviNo
         internal void ShowContour(bool showROI, bool trans = true)
         {
             HTuple rowEdge, colEdge, amplitude, distance;
-            HTuple tmpColEdgeFirst = (HTuple)0;
-            HTuple tmpRowEdgeFirst = (HTuple)0;
             //计算wh需要的新变量
             double midRow, midCol, deltaRow, deltaCol, phi, lengthWH, lengthR;
             HTuple width, height;
@@ -459,8 +457,8 @@ namespace ZenviNo
                     newExpectLineEndCol.Clear();
                     HHomMat2D hom2d = new HHomMat2D();
                     hom2d.VectorAngleToRigid(templatePose[0].Point.X, templatePose[0].Point.Y, templatePose[0].U, point1.Point.X, point1.Point.Y, point1.U);
-                    hom2d.AffineTransPixel(L_regions[0].getModelData()[(HTuple)0], L_regions[0].getModelData()[(HTuple)1], out HTuple point2d1X, out HTuple point2d1Y);
-                    hom2d.AffineTransPixel(L_regions[0].getModelData()[(HTuple)2], L_regions[0].getModelData()[(HTuple)3], out HTuple point2d2X, out HTuple point2d2Y);
+                    hom2d.AffineTransPixel(L_regions[0].getModelData()[0], L_regions[0].getModelData()[1], out HTuple point2d1X, out HTuple point2d1Y);
+                    hom2d.AffineTransPixel(L_regions[0].getModelData()[2], L_regions[0].getModelData()[3], out HTuple point2d2X, out HTuple point2d2Y);
                     newExpectLineStartRow.Add(point2d1X);
                     newExpectLineStartCol.Add(point2d1Y);
                     newExpectLineEndRow.Add(point2d2X);
@@ -473,10 +471,10 @@ namespace ZenviNo
                 newExpectLineStartCol.Clear();
                 newExpectLineEndRow.Clear();
                 newExpectLineEndCol.Clear();
-                newExpectLineStartRow.Add(L_regions[0].getModelData()[(HTuple)0]);
-                newExpectLineStartCol.Add(L_regions[0].getModelData()[(HTuple)1]);
-                newExpectLineEndRow.Add(L_regions[0].getModelData()[(HTuple)2]);
-                newExpectLineEndCol.Add(L_regions[0].getModelData()[(HTuple)3]);
+                newExpectLineStartRow.Add(L_regions[0].getModelData()[0]);
+                newExpectLineStartCol.Add(L_regions[0].getModelData()[1]);
+                newExpectLineEndRow.Add(L_regions[0].getModelData()[2]);
+                newExpectLineEndCol.Add(L_regions[0].getModelData()[3]);
             }
             //转换需要的参数---卡尺宽度  角度 中点
             midRow = 0.5 * (newExpectLineStartRow[0] + newExpectLineEndRow[0]);
@@ -646,8 +644,8 @@ namespace ZenviNo
                         // the pose the line was drawn under, which DataUp and LoadFrom copy from
                         // point1.
                         hom2d.VectorAngleToRigid(templatePose[0].Point.X, templatePose[0].Point.Y, templatePose[0].U, point1.Point.X, point1.Point.Y, point1.U);
-                        hom2d.AffineTransPixel(L_regions[0].getModelData()[(HTuple)0], L_regions[0].getModelData()[(HTuple)1], out HTuple point2d1X, out HTuple point2d1Y);
-                        hom2d.AffineTransPixel(L_regions[0].getModelData()[(HTuple)2], L_regions[0].getModelData()[(HTuple)3], out HTuple point2d2X, out HTuple point2d2Y);
+                        hom2d.AffineTransPixel(L_regions[0].getModelData()[0], L_regions[0].getModelData()[1], out HTuple point2d1X, out HTuple point2d1Y);
+                        hom2d.AffineTransPixel(L_regions[0].getModelData()[2], L_regions[0].getModelData()[3], out HTuple point2d2X, out HTuple point2d2Y);
                         this.newExpectLineStartRow.Add(point2d1X);
                         this.newExpectLineStartCol.Add(point2d1Y);
                         this.newExpectLineEndRow.Add(point2d2X);
@@ -660,10 +658,10 @@ namespace ZenviNo
                     newExpectLineStartCol.Clear();
                     newExpectLineEndRow.Clear();
                     newExpectLineEndCol.Clear();
-                    newExpectLineStartRow.Add(L_regions[0].getModelData()[(HTuple)0]);
-                    newExpectLineStartCol.Add(L_regions[0].getModelData()[(HTuple)1]);
-                    newExpectLineEndRow.Add(L_regions[0].getModelData()[(HTuple)2]);
-                    newExpectLineEndCol.Add(L_regions[0].getModelData()[(HTuple)3]);
+                    newExpectLineStartRow.Add(L_regions[0].getModelData()[0]);
+                    newExpectLineStartCol.Add(L_regions[0].getModelData()[1]);
+                    newExpectLineEndRow.Add(L_regions[0].getModelData()[2]);
+                    newExpectLineEndCol.Add(L_regions[0].getModelData()[3]);
                 }
                 //转换需要的参数---卡尺宽度  角度 中点
                 for (int i = 0; i < newExpectLineEndRow.Count; i++)
