@@ -515,15 +515,12 @@ namespace ZenviNo
                 measureHandle.GenMeasureRectangle2(cenY, cenX, toolPhi, lengthWH, lengthR, width, height, interpolation);
                 HRegion hRegion = new HRegion();
                 hRegion.GenRectangle2(cenY, cenX, toolPhi, lengthWH, lengthR);
-                double tmpRowEdgeFirst1 = 0;
-                double tmpColEdgeFirst1 = 0;
-
-                tmpRowEdgeFirst1 = cenY - lengthWH / 2 * Math.Sin(toolPhi);
-                tmpColEdgeFirst1 = cenX + lengthWH / 2 * Math.Cos(toolPhi);
+                double arrowEndRow = cenY - lengthWH / 2 * Math.Sin(toolPhi);
+                double arrowEndCol = cenX + lengthWH / 2 * Math.Cos(toolPhi);
                 arrow?.Dispose(); arrow = new HObject();
                 //显示箭头
                 HOperatorSet.GenEmptyObj(out arrow);
-                gen_arrow_contour_xld(out arrow, cenY, cenX, tmpRowEdgeFirst1, tmpColEdgeFirst1, 50, 125);
+                gen_arrow_contour_xld(out arrow, cenY, cenX, arrowEndRow, arrowEndCol, 50, 125);
                 if (UI_Onedimension.Instance.Visible)
                 {
                     UI_Onedimension.Instance.hWindow_Final1.DispObj(hRegion, "blue");
@@ -694,18 +691,16 @@ namespace ZenviNo
                         hRegion.GenRectangle2(cenY, cenX, toolPhi, lengthWH, lengthR);
 
                         AddOutPutParam("卡尺", DataType.HRegion.ToString(), hRegion);
-                        double tmpRowEdgeFirst1 = 0;
-                        double tmpColEdgeFirst1 = 0;
                         // The arrow runs from the centre to half of lengthWH along toolPhi. The
                         // minus on the row term is there because image rows grow downward.
-                        tmpRowEdgeFirst1 = cenY - lengthWH / 2 * Math.Sin(toolPhi);
-                        tmpColEdgeFirst1 = cenX + lengthWH / 2 * Math.Cos(toolPhi);
+                        double arrowEndRow = cenY - lengthWH / 2 * Math.Sin(toolPhi);
+                        double arrowEndCol = cenX + lengthWH / 2 * Math.Cos(toolPhi);
                         // The previous arrow is released before it is replaced, so repeated runs
                         // do not leak HALCON objects.
                         arrow?.Dispose(); arrow = new HObject();
                         //显示箭头
                         HOperatorSet.GenEmptyObj(out arrow);
-                        gen_arrow_contour_xld(out arrow, cenY, cenX, tmpRowEdgeFirst1, tmpColEdgeFirst1, 50, 125);
+                        gen_arrow_contour_xld(out arrow, cenY, cenX, arrowEndRow, arrowEndCol, 50, 125);
                         if (UI_Onedimension.Instance.Visible)
                         {
                             UI_Onedimension.Instance.hWindow_Final1.DispObj(hRegion, "blue");
